@@ -275,10 +275,10 @@ public class CarController : MonoBehaviour
                 // apply a different steer factor for each steering direction
                 if (steerInput > 0)
                 {
-                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (transform.localPosition.x < 0 ? 0.9210696f : 1.152992f);
+                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 0.9210696f : 1.152992f);
                 } else if (steerInput < 0)
                 {
-                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (transform.localPosition.x < 0 ? 1.152992f : 0.9210696f);
+                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 1.152992f : 0.9210696f);
                 } else
                 {
                     w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = 0;

@@ -55,10 +55,12 @@ public class QuestManager : MonoBehaviour
         }
         // If no uncompleted quests remain
         Debug.Log("All quests completed");
-        // When none are left, the panel is hidden and the completion animation starts.
-        // currentQuest keeps pointing at the finished quest.
+        // When none are left, there is no current quest, the panel is hidden and the completion
+        // animation and victory sound start.
+        currentQuest = null;
         questObject.gameObject.SetActive(false);
         questCompletionAnimator.SetTrigger("StartAnimation");
+        victorysound.Play();
     }
     public void CompleteCurrentQuest()
     {
@@ -83,8 +85,8 @@ public class QuestManager : MonoBehaviour
 
         if (currentQuest.CheckCompletion())
         {
-            // This already loads and shows the next quest. If none is left, the refresh below
-            // shows the finished quest's final count.
+            // This already loads and shows the next quest. If none is left, there is no current
+            // quest and the refresh below does nothing.
             CompleteCurrentQuest(); // Complete the current quest
             UpdateQuestUI(); // Update the UI to reflect quest completion
         }
