@@ -250,9 +250,10 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            foreach (MonoBehaviour behaviour in Behaviours())
+            List<MonoBehaviour> fresh;
+            while ((fresh = Behaviours().Where(b => !b.started).ToList()).Count > 0)
             {
-                if (!behaviour.started)
+                foreach (MonoBehaviour behaviour in fresh)
                 {
                     behaviour.started = true;
                     Call(behaviour, "Start");
