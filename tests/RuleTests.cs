@@ -84,6 +84,7 @@ public class RuleTests : SceneTest
         Engine.Frame();
         Assert.Equal("2000m", scene.checkpointText.text);
         Assert.InRange(RenderSettings.skybox.GetFloat("_Blend"), 0.001f, 0.1f);
+        Frames(100);
         Triggers(10);
         Assert.False(scene.headlights.Any(l => l.enabled));
         Frames(200);
