@@ -70,7 +70,10 @@ public class Scene
         gameOverScreen.SetActive(false);
         descriptionText = Add<TextMeshProUGUI>("Description", gameOverScreen);
         endscoreText = Add<TextMeshProUGUI>("EndScore", gameOverScreen);
-        leaderboard = Node("Leaderboard", gameOverScreen, Vector3.zero).transform;
+
+        menu = Node("Menu", null, Vector3.zero);
+        menuCoinText = Add<TextMeshProUGUI>("Coins", menu);
+        leaderboard = Node("Leaderboard", menu, Vector3.zero).transform;
         for (int i = 0; i < 10; i++)
         {
             GameObject row = Node("Entry" + i, leaderboard.gameObject, Vector3.zero);
@@ -155,6 +158,7 @@ public class Scene
         gameManager.scoreText = scoreText;
         gameManager.coinTextInGame = coinText;
         gameManager.distanceToCheckpointText = checkpointText;
+        gameManager.coinTextMenu = menuCoinText;
         gameManager.descriptionText = descriptionText;
         gameManager.endscoreText = endscoreText;
         gameManager.gameOverScreen = gameOverScreen;
@@ -168,9 +172,6 @@ public class Scene
 
     private void BuildMenu()
     {
-        menu = Node("Menu", null, Vector3.zero);
-        menuCoinText = Add<TextMeshProUGUI>("Coins", menu);
-        gameManager.coinTextMenu = menuCoinText;
         garageAnimator = Add<Animator>("Garage", null, new Vector3(0, 0, -5));
         virtualCamera = Add<CinemachineVirtualCamera>("VirtualCamera", null, new Vector3(0, 3, -8));
 

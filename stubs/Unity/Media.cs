@@ -65,7 +65,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays until stopped, and only while enabled.</summary>
+    /// <summary>Once played it plays on, but only while enabled.</summary>
     public class AudioSource : Behaviour
     {
         private bool playing;
@@ -75,11 +75,6 @@ namespace UnityEngine
         public void Play()
         {
             playing = true;
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
     }
 
