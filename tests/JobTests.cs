@@ -55,6 +55,8 @@ public class JobTests : SceneTest
         Run("hold Up=1 500");
         Assert.True(scene.car.transform.position.z > 200);
         Assert.True(Field<int>(scene.carController, "currentGear") >= 2);
+        Run("hold Up=1 Horizontal=1 50");
+        Assert.True(scene.car.transform.position.x > 1);
     }
 
     [Fact]
