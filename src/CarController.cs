@@ -60,7 +60,7 @@ public class CarController : MonoBehaviour
     // std methods
     //----------------------
     void Start() {
-        rb = GetComponent<Transform>().GetComponent<Rigidbody>();
+        rb = GetComponent<Rigidbody>();
         wheels = GetComponentsInChildren<WheelController>();
 
         engineRPM = engineRPMRaw = minEngineRPM;
@@ -122,7 +122,7 @@ public class CarController : MonoBehaviour
         // Converts m/s to km/h, so 10 m/s gives 36.
         speed = rb.velocity.magnitude * 3.6f;
         // Read on every physics step, so moving COM at runtime takes effect.
-        rb.centerOfMass = new Vector3(COM.localPosition.x, COM.localPosition.y, COM.localPosition.z);
+        rb.centerOfMass = COM.localPosition;
 
         Engine(); // simulate engine RPM
 
@@ -267,7 +267,7 @@ public class CarController : MonoBehaviour
             if (w.canPower)
             {
                 // Torque of magnitude 1 or less is sent as zero.
-                w.WheelCollider.motorTorque = w.WheelCollider.motorTorque = (Mathf.Abs(appliedMotorTorque) > 1f ? appliedMotorTorque : 0);
+                w.WheelCollider.motorTorque = (Mathf.Abs(appliedMotorTorque) > 1f ? appliedMotorTorque : 0);
             }
 
             if (w.canSteer)
@@ -275,13 +275,13 @@ public class CarController : MonoBehaviour
                 // apply a different steer factor for each steering direction
                 if (steerInput > 0)
                 {
-                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 0.9210696f : 1.152992f);
+                    w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 0.9210696f : 1.152992f);
                 } else if (steerInput < 0)
                 {
-                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 1.152992f : 0.9210696f);
+                    w.WheelCollider.steerAngle = steerAngle * steerInput * (w.transform.localPosition.x < 0 ? 1.152992f : 0.9210696f);
                 } else
                 {
-                    w.WheelCollider.steerAngle = w.WheelCollider.steerAngle = 0;
+                    w.WheelCollider.steerAngle = 0;
                 }
             }
         }
