@@ -62,7 +62,7 @@ public class GameManager : MonoBehaviour
         coins = PlayerPrefs.GetInt("Coins", 0);
         startingPoint = dz = gameModel.transform.position.z;
         // Each section counts as 200 units, so 10 sections put the checkpoint 2000 units ahead.
-        target = startingPoint + (sectionsNeeded * 200f);
+        target = startingPoint + (sectionsNeeded * RoadSpawner.SectionLength);
 
         UpdateTimerText();
     }
@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour
             // ahead of the car, plus 15 except in Winter1.
             StartTimer();
             sectionsLeft = sectionsNeeded;
-            target = gameModel.transform.position.z + (float)sectionsNeeded * 200f;
+            target = gameModel.transform.position.z + sectionsNeeded * RoadSpawner.SectionLength;
             if (roadSpawner.stage != RoadSpawner.Stage.Winter1)
             {
                 target += 15;

@@ -12,7 +12,7 @@ public class RoadSpawner : MonoBehaviour
     /// </summary>
     public enum Stage { Summer, Winter1, Winter2, Spring }
 
-    private const float SectionLength = 200f;
+    public const float SectionLength = 200f;
 
     public GameObject[] sectionPrefabs; // One per stage, indexed by Stage
     public Stage stage = Stage.Summer;
