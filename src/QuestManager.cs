@@ -102,7 +102,7 @@ public class QuestManager : MonoBehaviour
         {
             questAdviceText.text = currentQuest.questText;
             questProgressText.text = currentQuest.progress.ToString() + "/" + currentQuest.maximum.ToString();
-            GetCurrentFill();
+            UpdateFill();
             if (currentQuest.questImage != null)
             {
                 // A new sprite covering the whole texture, pivot at the centre, is built on every
@@ -114,16 +114,15 @@ public class QuestManager : MonoBehaviour
     void Update()
     {
         // Keeps the fill bar in step with progress every frame.
-        GetCurrentFill();
+        UpdateFill();
 
     }
-    void GetCurrentFill()
+    void UpdateFill()
     {
         if (currentQuest != null)
         {
             // Float division, so 3 of 4 gives 0.75 rather than the integer 0.
-            float fillAmount = (float)currentQuest.progress / (float)currentQuest.maximum;
-            mask.fillAmount = fillAmount;
+            mask.fillAmount = (float)currentQuest.progress / currentQuest.maximum;
         }
     }
 
